@@ -1,0 +1,169 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Security;
+using System.Text;
+
+namespace Common.Utils
+{
+
+  internal static class SecureStringExtensions
+  {
+    public static readonly Encoding ENCODING = Encoding.UTF8;
+
+    public static byte[] ConvertToByteArray(this SecureString password)
+    {
+      if (password == null)
+      {
+        throw new SecureStringConversionException("Cannot convert a null password");
+      }
+      IntPtr intPtr = IntPtr.Zero;
+      string text;
+      try
+      {
+        intPtr = Marshal.SecureStringToGlobalAllocUnicode(password);
+        text = Marshal.PtrToStringUni(intPtr);
+      }
+      finally
+      {
+        Marshal.ZeroFreeGlobalAllocUnicode(intPtr);
+      }
+      // Re-encodes as UTF-8, so non-ASCII characters take more than two bytes each and the length
+      // differs from password.Length.
+      return (text != null) ? ENCODING.GetBytes(text) : null;
+    }
+
+    public static SecureString ConvertByteArrayToSecureString(this byte[] arrayToConvert)
+    {
+      IntPtr intPtr = IntPtr.Zero;
+      // An empty array is rejected before allocation, so an empty secure string cannot be produced
+      // this way.
+      if (arrayToConvert.Length == 0)
+      {
+        throw new ArgumentException("Password is empty");
+      }
+      // Bytes are decoded as UTF-8, so invalid sequences become replacement characters rather than
+      // failing.
+      intPtr = Marshal.StringToBSTR(ENCODING.GetString(arrayToConvert));
+
+      string strPassword = null;
+      try
+      {
+        strPassword = Marshal.PtrToStringBSTR(intPtr);
+        return strPassword.ConvertToSecureString();
+      }
+      finally
+      {
+        Marshal.ZeroFreeBSTR(intPtr);
+        GC.Collect();
+      }
+    }
+
+    public static char[] ConvertToCharArray(this SecureString password)
+    {
+      // Sized from Length in characters, which matches the UTF-16 buffer Copy reads.
+      char[] array = new char[password.Length];
+      var ptrToStr = IntPtr.Zero;
+      try
+      {
+        ptrToStr = Marshal.SecureStringToCoTaskMemUnicode(password);
+        Marshal.Copy(ptrToStr, array, 0, password.Length);
+      }
+      finally
+      {
+        if (ptrToStr != IntPtr.Zero)
+        {
+          Marshal.ZeroFreeCoTaskMemUnicode(ptrToStr);
+        }
+      }
+      return array;
+    }
+
+    public static string ConvertToString(this SecureString password)
+    {
+      IntPtr intPtr = IntPtr.Zero;
+      if (password == null)
+      {
+        throw new ArgumentNullException("Password is empty");
+      }
+      intPtr = Marshal.SecureStringToBSTR(password);
+
+      try
+      {
+        return Marshal.PtrToStringBSTR(intPtr);
+      }
+      finally
+      {
+        Marshal.ZeroFreeBSTR(intPtr);
+      }
+    }
+
+    public static SecureString ConvertToSecureString(this string password)
+    {
+      SecureString secureString = new SecureString();
+      foreach (char c in password)
+      {
+        secureString.AppendChar(c);
+      }
+      // The result is read-only; callers that need to append must copy it first.
+      secureString.MakeReadOnly();
+      return secureString;
+    }
+    public static bool ValueEquals(this SecureString password, SecureString value)
+    {
+      IntPtr intPtr = IntPtr.Zero;
+      IntPtr intPtr2 = IntPtr.Zero;
+
+      try
+      {
+        intPtr = Marshal.SecureStringToBSTR(password);
+        intPtr2 = Marshal.SecureStringToBSTR(value);
+        // A BSTR stores its byte length, without the terminator, in the four bytes before the
+        // pointer, so "abc" gives 6.
+        int num = Marshal.ReadInt32(intPtr, -4);
+        int num2 = Marshal.ReadInt32(intPtr2, -4);
+        if (num != num2)
+        {
+          return false;
+        }
+        // Compares UTF-16 bytes one by one and returns at the first mismatch.
+        for (int i = 0; i < num; i++)
+        {
+          byte b = Marshal.ReadByte(intPtr, i);
+          byte b2 = Marshal.ReadByte(intPtr2, i);
+          if (b != b2)
+          {
+            return false;
+          }
+        }
+      }
+      finally
+      {
+        if (intPtr != IntPtr.Zero)
+        {
+          Marshal.ZeroFreeBSTR(intPtr);
+        }
+        if (intPtr2 != IntPtr.Zero)
+        {
+          Marshal.ZeroFreeBSTR(intPtr2);
+        }
+      }
+      return true;
+    }
+  }
+
+  public class SecureStringConversionException : Exception
+  {
+    public SecureStringConversionException()
+    {
+    }
+
+    public SecureStringConversionException(string message) : base(message)
+    {
+    }
+
+    public SecureStringConversionException(string message, Exception innerException) : base(message, innerException)
+    {
+    }
+
+  }
+}
