@@ -110,27 +110,27 @@ namespace Common.Utils
     }
     public static bool ValueEquals(this SecureString password, SecureString value)
     {
-      IntPtr intPtr = IntPtr.Zero;
-      IntPtr intPtr2 = IntPtr.Zero;
+      IntPtr passwordPtr = IntPtr.Zero;
+      IntPtr valuePtr = IntPtr.Zero;
 
       try
       {
-        intPtr = Marshal.SecureStringToBSTR(password);
-        intPtr2 = Marshal.SecureStringToBSTR(value);
+        passwordPtr = Marshal.SecureStringToBSTR(password);
+        valuePtr = Marshal.SecureStringToBSTR(value);
         // A BSTR stores its byte length, without the terminator, in the four bytes before the
         // pointer, so "abc" gives 6.
-        int num = Marshal.ReadInt32(intPtr, -4);
-        int num2 = Marshal.ReadInt32(intPtr2, -4);
-        if (num != num2)
+        int passwordLength = Marshal.ReadInt32(passwordPtr, -4);
+        int valueLength = Marshal.ReadInt32(valuePtr, -4);
+        if (passwordLength != valueLength)
         {
           return false;
         }
         // Compares UTF-16 bytes one by one and returns at the first mismatch.
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < passwordLength; i++)
         {
-          byte b = Marshal.ReadByte(intPtr, i);
-          byte b2 = Marshal.ReadByte(intPtr2, i);
-          if (b != b2)
+          byte passwordByte = Marshal.ReadByte(passwordPtr, i);
+          byte valueByte = Marshal.ReadByte(valuePtr, i);
+          if (passwordByte != valueByte)
           {
             return false;
           }
@@ -138,13 +138,13 @@ namespace Common.Utils
       }
       finally
       {
-        if (intPtr != IntPtr.Zero)
+        if (passwordPtr != IntPtr.Zero)
         {
-          Marshal.ZeroFreeBSTR(intPtr);
+          Marshal.ZeroFreeBSTR(passwordPtr);
         }
-        if (intPtr2 != IntPtr.Zero)
+        if (valuePtr != IntPtr.Zero)
         {
-          Marshal.ZeroFreeBSTR(intPtr2);
+          Marshal.ZeroFreeBSTR(valuePtr);
         }
       }
       return true;
