@@ -16,20 +16,20 @@ namespace Common.Utils
       {
         throw new SecureStringConversionException("Cannot convert a null password");
       }
-      IntPtr intPtr = IntPtr.Zero;
-      string text;
+      IntPtr passwordPtr = IntPtr.Zero;
+      string plainPassword;
       try
       {
-        intPtr = Marshal.SecureStringToGlobalAllocUnicode(password);
-        text = Marshal.PtrToStringUni(intPtr);
+        passwordPtr = Marshal.SecureStringToGlobalAllocUnicode(password);
+        plainPassword = Marshal.PtrToStringUni(passwordPtr);
       }
       finally
       {
-        Marshal.ZeroFreeGlobalAllocUnicode(intPtr);
+        Marshal.ZeroFreeGlobalAllocUnicode(passwordPtr);
       }
-      // Re-encodes as UTF-8, so non-ASCII characters take more than two bytes each and the length
+      // Re-encodes as UTF-8, so non-ASCII characters take more than one byte each and the length
       // differs from password.Length.
-      return (text != null) ? ENCODING.GetBytes(text) : null;
+      return (plainPassword != null) ? ENCODING.GetBytes(plainPassword) : null;
     }
 
     public static SecureString ConvertByteArrayToSecureString(this byte[] arrayToConvert)
