@@ -34,7 +34,6 @@ namespace Common.Utils
 
     public static SecureString ConvertByteArrayToSecureString(this byte[] arrayToConvert)
     {
-      IntPtr intPtr = IntPtr.Zero;
       // An empty array is rejected before allocation, so an empty secure string cannot be produced
       // this way.
       if (arrayToConvert.Length == 0)
@@ -43,17 +42,15 @@ namespace Common.Utils
       }
       // Bytes are decoded as UTF-8, so invalid sequences become replacement characters rather than
       // failing.
-      intPtr = Marshal.StringToBSTR(ENCODING.GetString(arrayToConvert));
+      IntPtr passwordPtr = Marshal.StringToBSTR(ENCODING.GetString(arrayToConvert));
 
-      string strPassword = null;
       try
       {
-        strPassword = Marshal.PtrToStringBSTR(intPtr);
-        return strPassword.ConvertToSecureString();
+        return Marshal.PtrToStringBSTR(passwordPtr).ConvertToSecureString();
       }
       finally
       {
-        Marshal.ZeroFreeBSTR(intPtr);
+        Marshal.ZeroFreeBSTR(passwordPtr);
         GC.Collect();
       }
     }
@@ -80,20 +77,19 @@ namespace Common.Utils
 
     public static string ConvertToString(this SecureString password)
     {
-      IntPtr intPtr = IntPtr.Zero;
       if (password == null)
       {
         throw new ArgumentNullException("Password is empty");
       }
-      intPtr = Marshal.SecureStringToBSTR(password);
+      IntPtr passwordPtr = Marshal.SecureStringToBSTR(password);
 
       try
       {
-        return Marshal.PtrToStringBSTR(intPtr);
+        return Marshal.PtrToStringBSTR(passwordPtr);
       }
       finally
       {
-        Marshal.ZeroFreeBSTR(intPtr);
+        Marshal.ZeroFreeBSTR(passwordPtr);
       }
     }
 
